@@ -1,0 +1,153 @@
+using System;
+using System.Data;
+using Npgsql;
+using System.Windows.Forms;
+using System.Security.Cryptography;
+using System.Text;
+
+namespace HousingUtilitiesApp
+{
+    public static class DatabaseHelper
+    {
+        private static string connectionString =
+            "Host=db.example;" +
+            "Port=5432;" +
+            "Database=dbpractice;" +
+            "Username=app_user;" +
+            "Password=YOUR_PASSWORD";
+
+        private static string currentUserRole = "";
+        private static int currentUserId = 0;
+        private static string currentUserName = "";
+
+        public static string GetUserRole() => currentUserRole;
+        public static int GetUserId() => currentUserId;
+        public static string GetUserName() => currentUserName;
+        public static bool CanEdit() => currentUserRole == "admin" || currentUserRole == "operator";
+        public static bool CanDelete() => currentUserRole == "admin";
+
+        private static string BytesToHex(byte[] bytes)
+        {
+            StringBuilder sb = new StringBuilder();
+            foreach (byte b in bytes)
+                sb.Append(b.ToString("x2"));
+            return sb.ToString();
+        }
+
+        private static string HashPassword(string password, string salt)
+        {
+            using (SHA256 sha256 = SHA256.Create())
+            {
+                var hashBytes = sha256.ComputeHash(Encoding.UTF8.GetBytes(password + salt));
+                return BytesToHex(hashBytes);
+            }
+        }
+
+        public static void CreateUsersTable()
+        {
+            string query = @"
+                CREATE TABLE IF NOT EXISTS app_users (
+                    user_id SERIAL PRIMARY KEY,
+                    username VARCHAR(50) UNIQUE NOT NULL,
+                    password_hash VARCHAR(255) NOT NULL,
+                    salt VARCHAR(100) NOT NULL,
+                    full_name VARCHAR(200) NOT NULL,
+                    role VARCHAR(20) DEFAULT 'viewer'
+                );
+                INSERT INTO app_users (username, password_hash, salt, full_name, role)
+                SELECT 'admin', '8c6976e5b5410415bde908bd4dee15dfb167a9c873fc4bb8a81f6f2ab448a918', 'admin_salt', 'Администратор', 'admin'
+                WHERE NOT EXISTS (SELECT 1 FROM app_users WHERE username = 'admin');
+                INSERT INTO app_users (username, password_hash, salt, full_name, role)
+                SELECT 'operator', '2e0e2b9c9827b6ec3daeaa0f0ba23d5d4b8c4c3c5e6f7a8b9c0d1e2f3a4b5c6d', 'operator_salt', 'Оператор', 'operator'
+                WHERE NOT EXISTS (SELECT 1 FROM app_users WHERE username = 'operator');
+                INSERT INTO app_users (username, password_hash, salt, full_name, role)
+                SELECT 'viewer', '3f1e2d3c4b5a69876543210fedcba9876543210fedcba9876543210fedcba987', 'viewer_salt', 'Просмотр', 'viewer'
+                WHERE NOT EXISTS (SELECT 1 FROM app_users WHERE username = 'viewer');";
+            ExecuteNonQuery(query);
+        }
+
+        public static bool Login(string username, string password)
+        {
+            string query = "SELECT user_id, password_hash, salt, full_name, role FROM app_users WHERE username = @username";
+            var parameters = new NpgsqlParameter[] { new NpgsqlParameter("@username", username) };
+            DataTable dt = ExecuteQuery(query, parameters);
+            if (dt.Rows.Count == 0) return false;
+
+            string storedHash = dt.Rows[0]["salt"].ToString();
+            string calculatedHash = HashPassword(password, storedHash);
+            if (calculatedHash == dt.Rows[0]["password_hash"].ToString())
+            {
+                currentUserId = Convert.ToInt32(dt.Rows[0]["user_id"]);
+                currentUserName = dt.Rows[0]["full_name"].ToString();
+                currentUserRole = dt.Rows[0]["role"].ToString();
+                return true;
+            }
+            return false;
+        }
+
+        public static DataTable ExecuteQuery(string query, NpgsqlParameter[] parameters = null)
+        {
+            DataTable dt = new DataTable();
+            try
+            {
+                using (NpgsqlConnection conn = new NpgsqlConnection(connectionString))
+                {
+                    conn.Open();
+                    using (NpgsqlCommand cmd = new NpgsqlCommand(query, conn))
+                    {
+                        if (parameters != null) cmd.Parameters.AddRange(parameters);
+                        using (NpgsqlDataAdapter adapter = new NpgsqlDataAdapter(cmd))
+                        {
+                            adapter.Fill(dt);
+                        }
+                    }
+                }
+            }
+            catch (Exception ex)
+            {
+                MessageBox.Show($"Ошибка базы данных: {ex.Message}", "Ошибка",
+                    MessageBoxButtons.OK, MessageBoxIcon.Error);
+            }
+            return dt;
+        }
+
+        public static bool ExecuteNonQuery(string query, NpgsqlParameter[] parameters = null)
+        {
+            try
+            {
+                using (NpgsqlConnection conn = new NpgsqlConnection(connectionString))
+                {
+                    conn.Open();
+                    using (NpgsqlCommand cmd = new NpgsqlCommand(query, conn))
+                    {
+                        if (parameters != null) cmd.Parameters.AddRange(parameters);
+                        int affected = cmd.ExecuteNonQuery();
+                        return affected > 0;
+                    }
+                }
+            }
+            catch (Exception ex)
+            {
+                MessageBox.Show($"Ошибка выполнения операции: {ex.Message}", "Ошибка",
+                    MessageBoxButtons.OK, MessageBoxIcon.Error);
+                return false;
+            }
+        }
+
+        public static bool TestConnection()
+        {
+            try
+            {
+                using (NpgsqlConnection conn = new NpgsqlConnection(connectionString))
+                {
+                    conn.Open();
+                    return true;
+                }
+            }
+            catch
+            {
+                return false;
+            }
+        }
+    }
+}
