@@ -4,12 +4,14 @@ using Npgsql;
 using System.Windows.Forms;
 using System.Security.Cryptography;
 using System.Text;
+using System.Configuration;
 
 namespace HousingUtilitiesApp
 {
     public static class DatabaseHelper
     {
         private static string connectionString =
+            ConfigurationManager.ConnectionStrings["HousingUtilities"]?.ConnectionString ??
             "Host=db.example;" +
             "Port=5432;" +
             "Database=dbpractice;" +
