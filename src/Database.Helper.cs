@@ -57,7 +57,7 @@ namespace HousingUtilitiesApp
                     role VARCHAR(20) DEFAULT 'viewer'
                 );
                 INSERT INTO app_users (username, password_hash, salt, full_name, role)
-                SELECT 'admin', '8c6976e5b5410415bde908bd4dee15dfb167a9c873fc4bb8a81f6f2ab448a918', 'admin_salt', 'Администратор', 'admin'
+                SELECT 'admin', '892738161086b314334f88d661aa6e7bab7c825c34bf55222811dad46cdbf724', 'admin_salt', 'Администратор', 'admin'
                 WHERE NOT EXISTS (SELECT 1 FROM app_users WHERE username = 'admin');
                 INSERT INTO app_users (username, password_hash, salt, full_name, role)
                 SELECT 'operator', '2e0e2b9c9827b6ec3daeaa0f0ba23d5d4b8c4c3c5e6f7a8b9c0d1e2f3a4b5c6d', 'operator_salt', 'Оператор', 'operator'
