@@ -12,6 +12,12 @@ namespace HousingUtilitiesApp.Tests
     {
         private static readonly int Year = DateTime.Now.Year;
 
+        public ReceiptsFormTests()
+        {
+            // The test ownership must exist before a form fills its ownership combo.
+            Assert.True(Db.Ownership > 0);
+        }
+
         private static void Select(Form form, int receiptId)
         {
             var grid = Db.Find<DataGridView>(form, "dataGridViewReceipts");
