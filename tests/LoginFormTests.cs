@@ -8,12 +8,11 @@ namespace HousingUtilitiesApp.Tests
 {
     public class LoginFormTests
     {
-        private static LoginForm SignIn(LoginForm form, string login, string password)
+        private static void SignIn(LoginForm form, string login, string password)
         {
             Db.Find<TextBox>(form, "textBoxLogin").Text = login;
             Db.Find<TextBox>(form, "textBoxPassword").Text = password;
             Db.Find<Button>(form, "buttonLogin").PerformClick();
-            return form;
         }
 
         [Fact]
