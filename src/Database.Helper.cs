@@ -60,10 +60,10 @@ namespace HousingUtilitiesApp
                 SELECT 'admin', '892738161086b314334f88d661aa6e7bab7c825c34bf55222811dad46cdbf724', 'admin_salt', 'Администратор', 'admin'
                 WHERE NOT EXISTS (SELECT 1 FROM app_users WHERE username = 'admin');
                 INSERT INTO app_users (username, password_hash, salt, full_name, role)
-                SELECT 'operator', '2e0e2b9c9827b6ec3daeaa0f0ba23d5d4b8c4c3c5e6f7a8b9c0d1e2f3a4b5c6d', 'operator_salt', 'Оператор', 'operator'
+                SELECT 'operator', 'eb1d74193fee16becd302196ad8ceed4758d913096058ee6805a582ad913382a', 'operator_salt', 'Оператор', 'operator'
                 WHERE NOT EXISTS (SELECT 1 FROM app_users WHERE username = 'operator');
                 INSERT INTO app_users (username, password_hash, salt, full_name, role)
-                SELECT 'viewer', '3f1e2d3c4b5a69876543210fedcba9876543210fedcba9876543210fedcba987', 'viewer_salt', 'Просмотр', 'viewer'
+                SELECT 'viewer', '20e4178ee65daef02f2b2d16f3a3c0d0c02cd0f78a80f98d855f039f6ebbfcd1', 'viewer_salt', 'Просмотр', 'viewer'
                 WHERE NOT EXISTS (SELECT 1 FROM app_users WHERE username = 'viewer');";
             ExecuteNonQuery(query);
         }

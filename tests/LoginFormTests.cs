@@ -1,6 +1,3 @@
-using System;
-using System.Security.Cryptography;
-using System.Text;
 using System.Windows.Forms;
 using Xunit;
 
@@ -57,24 +54,27 @@ namespace HousingUtilitiesApp.Tests
         }
 
         [Fact]
-        public void OperatorCanEditButNotDelete()
+        public void SeededOperatorCanEditButNotDeleteAndViewerNeither()
         {
-            string hash;
-            using (SHA256 sha256 = SHA256.Create())
-                hash = BitConverter.ToString(sha256.ComputeHash(Encoding.UTF8.GetBytes("secret" + "test_salt"))).Replace("-", "").ToLowerInvariant();
             using (var dialogs = new Dialogs())
             using (var form = new LoginForm())
+            using (var second = new LoginForm())
             {
+                Db.Query("DROP TABLE IF EXISTS app_users");
                 DatabaseHelper.CreateUsersTable();
-                Db.Query(@"INSERT INTO app_users (username, password_hash, salt, full_name, role)
-                    VALUES ('test_operator', @p0, 'test_salt', 'Тестовый оператор', 'operator')
-                    ON CONFLICT (username) DO UPDATE SET password_hash = @p0", hash);
                 form.Show();
-                SignIn(form, "test_operator", "secret");
+                SignIn(form, "operator", "operator");
 
                 Assert.Equal(DialogResult.OK, form.DialogResult);
                 Assert.True(DatabaseHelper.CanEdit());
                 Assert.False(DatabaseHelper.CanDelete());
+
+                second.Show();
+                SignIn(second, "viewer", "viewer");
+
+                Assert.Equal(DialogResult.OK, second.DialogResult);
+                Assert.False(DatabaseHelper.CanEdit());
+                Assert.Empty(dialogs.Shown);
             }
         }
     }
