@@ -139,8 +139,8 @@ namespace HousingUtilitiesApp
                 else if (comboBoxPeriodYear.Items.Count > 0)
                     comboBoxPeriodYear.SelectedIndex = 0;
 
-                textBoxTotalAmount.Text = "0.00";
-                textBoxPenalty.Text = "0.00";
+                textBoxTotalAmount.Text = 0m.ToString("F2");
+                textBoxPenalty.Text = 0m.ToString("F2");
                 dateTimePickerIssuedDate.Value = DateTime.Now;
                 checkBoxPaid.Checked = false;
             }
@@ -246,7 +246,9 @@ namespace HousingUtilitiesApp
                         int ownershipId = Convert.ToInt32(row["ownership_id"]);
                         
                         // Only ComboBoxItem entries can match. If no current ownership matches,
-                        // the combo keeps its previous selection.
+                        // the combo is left with no selection, so Edit refuses to run.
+                        if (comboBoxOwnership.Enabled)
+                            comboBoxOwnership.SelectedIndex = -1;
                         for (int i = 0; i < comboBoxOwnership.Items.Count; i++)
                         {
                             ComboBoxItem item = comboBoxOwnership.Items[i] as ComboBoxItem;
@@ -259,16 +261,18 @@ namespace HousingUtilitiesApp
                         
                         if (row["period_month"] != DBNull.Value)
                             comboBoxPeriodMonth.SelectedItem = row["period_month"];
+                        // A year outside the list leaves no selection, so Edit refuses to run.
+                        comboBoxPeriodYear.SelectedIndex = -1;
                         if (row["period_year"] != DBNull.Value)
                             comboBoxPeriodYear.SelectedItem = row["period_year"];
                         
                         // Amounts are shown with two decimals in the current culture, e.g. 1234.5
                         // becomes "1234.50". decimal.Parse later reads them back with the same
-                        // culture. NULL is shown as 0.00.
+                        // culture. NULL is shown as zero in the same format.
                         textBoxTotalAmount.Text = row["total_amount"] != DBNull.Value ? 
-                            Convert.ToDecimal(row["total_amount"]).ToString("F2") : "0.00";
+                            Convert.ToDecimal(row["total_amount"]).ToString("F2") : 0m.ToString("F2");
                         textBoxPenalty.Text = row["penalty"] != DBNull.Value ? 
-                            Convert.ToDecimal(row["penalty"]).ToString("F2") : "0.00";
+                            Convert.ToDecimal(row["penalty"]).ToString("F2") : 0m.ToString("F2");
                         // A NULL issue date becomes today and a NULL paid flag becomes unchecked,
                         // so saving the receipt writes those values.
                         dateTimePickerIssuedDate.Value = row["issued_date"] != DBNull.Value ? 
@@ -532,8 +536,8 @@ namespace HousingUtilitiesApp
             else if (comboBoxPeriodYear.Items.Count > 0)
                 comboBoxPeriodYear.SelectedIndex = 0;
             
-            textBoxTotalAmount.Text = "0.00";
-            textBoxPenalty.Text = "0.00";
+            textBoxTotalAmount.Text = 0m.ToString("F2");
+            textBoxPenalty.Text = 0m.ToString("F2");
             dateTimePickerIssuedDate.Value = DateTime.Now;
             checkBoxPaid.Checked = false;
             // Callers that reload afterwards get a new selectedId from LoadData.

@@ -1,6 +1,9 @@
 using System;
 using System.Data;
+using System.Globalization;
 using System.Linq;
+using System.Reflection;
+using System.Threading;
 using System.Windows.Forms;
 using Xunit;
 
@@ -25,12 +28,14 @@ namespace HousingUtilitiesApp.Tests
                 .First(r => Convert.ToInt32(r.Cells["receipt_id"].Value) == receiptId).Cells["receipt_id"];
         }
 
-        private static void Fill(Form form, int month, string total, string penalty)
+        private static void Fill(Form form, int month, string total = null, string penalty = null)
         {
             var ownership = Db.Find<ComboBox>(form, "comboBoxOwnership");
             ownership.SelectedItem = ownership.Items.OfType<ComboBoxItem>().First(i => i.Value == Db.Ownership);
             Db.Find<ComboBox>(form, "comboBoxPeriodMonth").SelectedItem = month;
             Db.Find<ComboBox>(form, "comboBoxPeriodYear").SelectedItem = Year;
+            if (total == null)
+                return;
             Db.Find<TextBox>(form, "textBoxTotalAmount").Text = total;
             Db.Find<TextBox>(form, "textBoxPenalty").Text = penalty;
         }
@@ -91,6 +96,39 @@ namespace HousingUtilitiesApp.Tests
         }
 
         [Fact]
+        public void AddTakesDefaultAmountsInRussianCulture()
+        {
+            // The form reads an empty receipts table of its own schema and the rest from public, so
+            // no row overwrites the default amounts.
+            Db.Query(@"CREATE SCHEMA IF NOT EXISTS test_empty;
+                CREATE TABLE IF NOT EXISTS test_empty.receipts (LIKE public.receipts INCLUDING ALL);
+                DELETE FROM test_empty.receipts");
+            FieldInfo field = typeof(DatabaseHelper).GetField("connectionString", BindingFlags.NonPublic | BindingFlags.Static);
+            object configured = field.GetValue(null);
+            CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+            field.SetValue(null, configured + ";Search Path=test_empty,public");
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("ru-RU");
+            try
+            {
+                using (var dialogs = new Dialogs())
+                using (var form = new ReceiptsForm())
+                {
+                    form.Show();
+                    Fill(form, 1);
+                    Click(form, "buttonAdd");
+
+                    Assert.Equal(new[] { "Успех: Квитанция успешно добавлена!" }, dialogs.Shown);
+                }
+            }
+            finally
+            {
+                field.SetValue(null, configured);
+                Thread.CurrentThread.CurrentCulture = culture;
+            }
+            Assert.Equal(0m, Db.Scalar("SELECT total_amount FROM test_empty.receipts"));
+        }
+
+        [Fact]
         public void AddRefusesNegativeOrNonNumericAmounts()
         {
             using (var dialogs = new Dialogs())
@@ -135,6 +173,23 @@ namespace HousingUtilitiesApp.Tests
                 Assert.Equal(2.5m, row["penalty"]);
                 Assert.Equal(new DateTime(Year, 6, 15), row["issued_date"]);
                 Assert.Equal(true, row["paid"]);
+            }
+        }
+
+        [Fact]
+        public void EditRefusesReceiptWhoseOwnershipHasEnded()
+        {
+            int ended = Db.EndedOwnership();
+            int id = Db.Receipt(1, Year, 100m, ended);
+            using (var dialogs = new Dialogs())
+            using (var form = new ReceiptsForm())
+            {
+                form.Show();
+                Select(form, id);
+                Click(form, "buttonEdit");
+
+                Assert.Equal(new[] { "Ошибка: Выберите владельца и квартиру!" }, dialogs.Shown);
+                Assert.Equal(ended, Db.Scalar("SELECT ownership_id FROM receipts WHERE receipt_id = @p0", id));
             }
         }
 
