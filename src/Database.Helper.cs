@@ -75,8 +75,8 @@ namespace HousingUtilitiesApp
             DataTable dt = ExecuteQuery(query, parameters);
             if (dt.Rows.Count == 0) return false;
 
-            string storedHash = dt.Rows[0]["salt"].ToString();
-            string calculatedHash = HashPassword(password, storedHash);
+            string salt = dt.Rows[0]["salt"].ToString();
+            string calculatedHash = HashPassword(password, salt);
             if (calculatedHash == dt.Rows[0]["password_hash"].ToString())
             {
                 currentUserId = Convert.ToInt32(dt.Rows[0]["user_id"]);
